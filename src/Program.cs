@@ -44,9 +44,10 @@ namespace regdev
             sa.Add("DevExpress.XtraSpreadsheet.v16.2.dll");
             
             Console.WriteLine("正在安装工具箱控件......安装完毕会自动退出\n");
+            int n = 0;
             foreach (var v in sa)
             {
-
+                n++;
                 try
                 {
                     string sdll = (String)v;
@@ -55,7 +56,7 @@ namespace regdev
                     regdev(sdll);
                     // The count is 1-based from the entry's list position, so the first of 29
                     // entries prints 1/29.
-                    Console.WriteLine("安装进度......{0}/{1}\n", sa.IndexOf(v) + 1, sa.Count);
+                    Console.WriteLine("安装进度......{0}/{1}\n", n, sa.Count);
                 }
                 catch (Exception)
                 {

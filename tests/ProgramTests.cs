@@ -1,0 +1,62 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+public class ProgramTests
+{
+    const string List = "DevExpress.BonusSkins.v16.2.dll DevExpress.Charts.v16.2.Core.dll DevExpress.Data.v16.2.dll "
+        + "DevExpress.Office.v16.2.Core.dll DevExpress.Pdf.v16.2.Core.dll DevExpress.Pdf.v16.2.Core.dll "
+        + "DevExpress.RichEdit.v16.2.Core.dll DevExpress.Sparkline.v16.2.Core.dll DevExpress.Utils.v16.2.dll "
+        + "DevExpress.Utils.v16.2.UI.dll Devexpress.Web.dll DevExpress.XtraBars.v16.2.dll DevExpress.XtraCharts.v16.2.dll "
+        + "DevExpress.XtraCharts.v16.2.UI.dll DevExpress.XtraCharts.v16.2.Wizard.dll DevExpress.XtraEditors.v16.2.dll "
+        + "DevExpress.XtraGrid.v16.2.dll DevExpress.XtraLayout.v16.2.dll DevExpress.XtraNavBar.v16.2.dll "
+        + "DevExpress.XtraPrinting.v16.2.dll DevExpress.XtraRichEdit.v16.2.dll DevExpress.XtraTreeList.v16.2.dll "
+        + "DevExpress.XtraVerticalGrid.v16.2.dll DevExpress.Printing.v16.2.Core.dll DevExpress.Spreadsheet.v16.2.Core.dll "
+        + "DevExpress.Xpo.v16.2.dll DevExpress.XtraGauges.v16.2.Core.dll DevExpress.XtraGauges.v16.2.Win.dll "
+        + "DevExpress.XtraSpreadsheet.v16.2.dll";
+
+    // Runs regdev.exe under mono in a new folder, as a user does; returns its output lines and exit code.
+    static (string[] Lines, int Code) Run(string dir)
+    {
+        var start = new ProcessStartInfo("mono", Path.Combine(AppContext.BaseDirectory, "regdev.exe"))
+        {
+            WorkingDirectory = dir,
+            RedirectStandardOutput = true,
+        };
+        start.Environment["LC_ALL"] = "C.UTF-8";
+        using var p = Process.Start(start)!;
+        string output = p.StandardOutput.ReadToEnd();
+        p.WaitForExit();
+        return (output.Split('\n', StringSplitOptions.RemoveEmptyEntries), p.ExitCode);
+    }
+
+    static string NewFolder() => Directory.CreateTempSubdirectory("regdev").FullName;
+
+    [Fact]
+    public void InstallsEachEntryInOrderWithItsOwnProgress()
+    {
+        string dir = NewFolder();
+        string gacutil = Path.Combine(dir, "gacutil.exe");
+        File.WriteAllText(gacutil, "#!/bin/sh\necho \"$@\" >> args.txt\n");
+        File.SetUnixFileMode(gacutil, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+
+        var (lines, code) = Run(dir);
+
+        Assert.Equal(List.Split(' ').Select(n => "-i " + n), File.ReadAllLines(Path.Combine(dir, "args.txt")));
+        Assert.Equal(Enumerable.Range(1, 29).Select(n => $"安装进度......{n}/29"), lines.Where(l => l.StartsWith("安装进度")));
+        Assert.Equal("安装成功", lines.Last());
+        Assert.Equal(0, code);
+    }
+
+    [Fact]
+    public void WithoutGacutilPrintsNoProgressAndStillEnds()
+    {
+        var (lines, code) = Run(NewFolder());
+
+        Assert.DoesNotContain(lines, l => l.StartsWith("安装进度"));
+        Assert.Equal("安装成功", lines.Last());
+        Assert.Equal(0, code);
+    }
+}
