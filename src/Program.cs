@@ -45,6 +45,7 @@ namespace regdev
             
             Console.WriteLine("正在安装工具箱控件......安装完毕会自动退出\n");
             int n = 0;
+            bool failed = false;
             foreach (var v in sa)
             {
                 n++;
@@ -58,16 +59,19 @@ namespace regdev
                     // entries prints 1/29.
                     Console.WriteLine("安装进度......{0}/{1}\n", n, sa.Count);
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    Console.WriteLine("{0}: {1}\n", v, e.Message);
+                    failed = true;
                 }
             }
-            // This prints after every entry regardless of how gacutil exited, because its exit
-            // code is never read.
-            Console.WriteLine("安装成功");
+            // Success prints only when every entry installed; otherwise the exit code is 1.
+            Console.WriteLine(failed ? "安装失败" : "安装成功");
+            if (failed) Environment.ExitCode = 1;
         }
         /// <summary>
         /// Runs gacutil -i on one assembly name, synchronously and with no console window.
+        /// Throws when gacutil exits with an error.
         /// </summary>
         static void regdev(string sdll)
         {
@@ -82,7 +86,9 @@ namespace regdev
             pc.Start();
             // Waiting keeps the installs sequential, so each progress line follows a finished run.
             pc.WaitForExit();
+            int code = pc.ExitCode;
             pc.Close();
+            if (code != 0) throw new Exception("gacutil.exe -i " + sdll + " exited with code " + code);
         }
     }
 }

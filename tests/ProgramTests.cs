@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -32,15 +33,23 @@ public class ProgramTests
         return (output.Split('\n', StringSplitOptions.RemoveEmptyEntries), p.ExitCode);
     }
 
-    static string NewFolder() => Directory.CreateTempSubdirectory("regdev").FullName;
+    // A new folder with empty files of the given names and, if asked, a gacutil.exe that records
+    // its arguments and fails, as the real one does, when the named file is missing.
+    static string NewFolder(bool withGacutil, IEnumerable<string> dlls)
+    {
+        string dir = Directory.CreateTempSubdirectory("regdev").FullName;
+        foreach (string dll in dlls) File.WriteAllText(Path.Combine(dir, dll), "");
+        if (!withGacutil) return dir;
+        string gacutil = Path.Combine(dir, "gacutil.exe");
+        File.WriteAllText(gacutil, "#!/bin/sh\necho \"$@\" >> args.txt\n[ -f \"$2\" ]\n");
+        File.SetUnixFileMode(gacutil, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+        return dir;
+    }
 
     [Fact]
     public void InstallsEachEntryInOrderWithItsOwnProgress()
     {
-        string dir = NewFolder();
-        string gacutil = Path.Combine(dir, "gacutil.exe");
-        File.WriteAllText(gacutil, "#!/bin/sh\necho \"$@\" >> args.txt\n");
-        File.SetUnixFileMode(gacutil, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+        string dir = NewFolder(true, List.Split(' '));
 
         var (lines, code) = Run(dir);
 
@@ -51,12 +60,18 @@ public class ProgramTests
     }
 
     [Fact]
-    public void WithoutGacutilPrintsNoProgressAndStillEnds()
+    public void FailedEntriesPrintNoProgressAndTheRunEndsInFailure()
     {
-        var (lines, code) = Run(NewFolder());
+        var (lines, code) = Run(NewFolder(true, List.Split(' ').Where(n => n != "DevExpress.Xpo.v16.2.dll")));
+
+        Assert.Equal(Enumerable.Range(1, 29).Where(n => n != 26).Select(n => $"安装进度......{n}/29"),
+            lines.Where(l => l.StartsWith("安装进度")));
+        Assert.Contains(lines, l => l.StartsWith("DevExpress.Xpo.v16.2.dll: "));
+        Assert.Equal(("安装失败", 1), (lines.Last(), code));
+
+        (lines, code) = Run(NewFolder(false, List.Split(' ')));
 
         Assert.DoesNotContain(lines, l => l.StartsWith("安装进度"));
-        Assert.Equal("安装成功", lines.Last());
-        Assert.Equal(0, code);
+        Assert.Equal(("安装失败", 1), (lines.Last(), code));
     }
 }
