@@ -7,7 +7,7 @@ using Xunit;
 
 public class ProgramTests
 {
-    const string List = "DevExpress.BonusSkins.v16.2.dll DevExpress.Charts.v16.2.Core.dll DevExpress.Data.v16.2.dll "
+    static readonly string[] List = ("DevExpress.BonusSkins.v16.2.dll DevExpress.Charts.v16.2.Core.dll DevExpress.Data.v16.2.dll "
         + "DevExpress.Office.v16.2.Core.dll DevExpress.Pdf.v16.2.Core.dll DevExpress.Pdf.v16.2.Core.dll "
         + "DevExpress.RichEdit.v16.2.Core.dll DevExpress.Sparkline.v16.2.Core.dll DevExpress.Utils.v16.2.dll "
         + "DevExpress.Utils.v16.2.UI.dll Devexpress.Web.dll DevExpress.XtraBars.v16.2.dll DevExpress.XtraCharts.v16.2.dll "
@@ -16,7 +16,7 @@ public class ProgramTests
         + "DevExpress.XtraPrinting.v16.2.dll DevExpress.XtraRichEdit.v16.2.dll DevExpress.XtraTreeList.v16.2.dll "
         + "DevExpress.XtraVerticalGrid.v16.2.dll DevExpress.Printing.v16.2.Core.dll DevExpress.Spreadsheet.v16.2.Core.dll "
         + "DevExpress.Xpo.v16.2.dll DevExpress.XtraGauges.v16.2.Core.dll DevExpress.XtraGauges.v16.2.Win.dll "
-        + "DevExpress.XtraSpreadsheet.v16.2.dll";
+        + "DevExpress.XtraSpreadsheet.v16.2.dll").Split(' ');
 
     // Runs regdev.exe under mono in a new folder, as a user does; returns its output lines and exit code.
     static (string[] Lines, int Code) Run(string dir)
@@ -49,11 +49,11 @@ public class ProgramTests
     [Fact]
     public void InstallsEachEntryInOrderWithItsOwnProgress()
     {
-        string dir = NewFolder(true, List.Split(' '));
+        string dir = NewFolder(true, List);
 
         var (lines, code) = Run(dir);
 
-        Assert.Equal(List.Split(' ').Select(n => "-i " + n), File.ReadAllLines(Path.Combine(dir, "args.txt")));
+        Assert.Equal(List.Select(n => "-i " + n), File.ReadAllLines(Path.Combine(dir, "args.txt")));
         Assert.Equal(Enumerable.Range(1, 29).Select(n => $"安装进度......{n}/29"), lines.Where(l => l.StartsWith("安装进度")));
         Assert.Equal("安装成功", lines.Last());
         Assert.Equal(0, code);
@@ -62,14 +62,14 @@ public class ProgramTests
     [Fact]
     public void FailedEntriesPrintNoProgressAndTheRunEndsInFailure()
     {
-        var (lines, code) = Run(NewFolder(true, List.Split(' ').Where(n => n != "DevExpress.Xpo.v16.2.dll")));
+        var (lines, code) = Run(NewFolder(true, List.Where(n => n != "DevExpress.Xpo.v16.2.dll")));
 
         Assert.Equal(Enumerable.Range(1, 29).Where(n => n != 26).Select(n => $"安装进度......{n}/29"),
             lines.Where(l => l.StartsWith("安装进度")));
         Assert.Contains(lines, l => l.StartsWith("DevExpress.Xpo.v16.2.dll: "));
         Assert.Equal(("安装失败", 1), (lines.Last(), code));
 
-        (lines, code) = Run(NewFolder(false, List.Split(' ')));
+        (lines, code) = Run(NewFolder(false, List));
 
         Assert.DoesNotContain(lines, l => l.StartsWith("安装进度"));
         Assert.Equal(("安装失败", 1), (lines.Last(), code));
