@@ -10,8 +10,7 @@ namespace regdev
         {
             string local = System.Environment.CurrentDirectory;   
             //自动向工具箱注册DevExpress控件
-            string ppath=local;
-            Directory.SetCurrentDirectory(ppath);
+            Directory.SetCurrentDirectory(local);
             ArrayList sa = new ArrayList();
             sa.Add("DevExpress.BonusSkins.v16.2.dll");
             sa.Add("DevExpress.Charts.v16.2.Core.dll");
